@@ -86,9 +86,9 @@ namespace KNmRecirBD.Tests
                 Assert.Equal(DBNull.Value, app.AS_ApplyUpdates("Empleados", fila, 0, out errores, ref owner));
                 Assert.Equal(0, errores);
 
-                object filas = app.AS_GetRecords("Empleados", -1, out registros, 0, null, ref parametros, ref owner);
-                Assert.Contains(fila, ((string)filas).Split('\n'));
-                Assert.Equal(((string)filas).Split('\n').Length, registros);
+                string[] filas = ((string)app.AS_GetRecords("Empleados", -1, out registros, 0, null, ref parametros, ref owner)).Split('\n');
+                Assert.Contains(fila, filas);
+                Assert.Equal(filas.Length, registros);
                 Assert.Equal("", parametros);
                 parametros = new object[] { "p" };
                 Assert.Equal(fila, app.AS_GetRecords("Empleados", 5, out registros, 0, fila, ref parametros, ref owner));
