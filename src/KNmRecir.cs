@@ -45,9 +45,10 @@ namespace KNmRecirBD
 
 
         /// <summary>
-        /// A communication failure or time-out rebuilds the channel, logs in again and retries
-        /// once. An exception thrown by that retry is not caught here and reaches the caller
-        /// unwrapped. Any result other than null is returned unchanged, and null becomes DBNull.
+        /// A communication failure or time-out rebuilds the channel and logs in again, but the
+        /// delta is not sent again, since the server may already have applied it: the failure is
+        /// raised as a COMException. Any result other than null is returned unchanged, and null
+        /// becomes DBNull.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -69,20 +70,12 @@ namespace KNmRecirBD
             catch (System.ServiceModel.CommunicationException ce)
             {
                 InicializaServer();
-                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (result == null)
-                    return DBNull.Value;
-                return result;
+                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + this.Message);
             }
             catch (System.TimeoutException te)
             {
                 InicializaServer();
-                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (result == null)
-                    return DBNull.Value;
-                return result;
+                throw new System.Runtime.InteropServices.COMException(te.GetType().FullName + this.Message);
             }
             catch (Exception e)
             {
@@ -312,12 +305,15 @@ namespace KNmRecirBD
 
         /// <summary>
         /// Builds a new channel from the two values and keeps them so InicializaServer can rebuild
-        /// the same channel later. The old channel is replaced without being closed.
+        /// the same channel later. The old channel is aborted before it is replaced.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+
+            if (com != null)
+                ((IClientChannel)com).Abort();
 
             com = new ServiceWrapper<IKNmRecirWCF>(valueA, valueB).Channel;
         }
@@ -544,8 +540,9 @@ namespace KNmRecirBD
         }
 
         /// <summary>
-        /// A communication failure or time-out reconnects, logs in again and runs the statement a
-        /// second time. The first attempt may already have run on the server.
+        /// A communication failure or time-out reconnects and logs in again, but the statement is
+        /// not run a second time, since the first attempt may already have run on the server: the
+        /// failure is raised as a COMException.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -564,21 +561,12 @@ namespace KNmRecirBD
             catch (System.ServiceModel.CommunicationException ce)
             {
                 InicializaServer();
-                // The cast is repeated because the array from the try block is out of scope here.
-                Object[] pDataIN2 = (Object[])pDataIN;
-                Object[] pDataOUT2;
-                int x = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
-                pDataOUT = pDataOUT2;
-                return x;
+                throw new COMException(ce.GetType().FullName + "  " + this.Message);
             }
             catch (System.TimeoutException te)
             {
                 InicializaServer();
-                Object[] pDataIN2 = (Object[])pDataIN;
-                Object[] pDataOUT2;
-                int x = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
-                pDataOUT = pDataOUT2;
-                return x;
+                throw new COMException(te.GetType().FullName + "  " + this.Message);
             }
             catch (Exception e)
             {

@@ -166,10 +166,14 @@ namespace KNmRecirBD.Tests
             {
                 object datos, owner = null, parametros = "";
                 string error;
-                int registros;
+                int registros, errores;
+                // A write whose outcome is unknown is not sent again, but the channel is rebuilt.
                 Reinicia();
+                Assert.Throws<COMException>(() => recir.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
                 Assert.Equal(0, recir.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
                 Assert.Equal("ana", ((object[])datos)[0]);
+                Reinicia();
+                Assert.Throws<COMException>(() => recir.AS_ApplyUpdates("Empleados", "x", 0, out errores, ref owner));
                 Reinicia();
                 Assert.NotNull(recir.AS_GetRecords("Empleados", 1, out registros, 0, "", ref parametros, ref owner));
             }
