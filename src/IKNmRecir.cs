@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-#region CodeFirstServices
 
 namespace KNmRecirBD
 {
@@ -36,4 +35,3 @@ namespace KNmRecirBD
 
     }
 }
-#endregion

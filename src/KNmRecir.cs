@@ -1,10 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Security.Cryptography;
 using KactusDiscovery;
 using System.ServiceModel;
 using KNmRecirBD.ServiceReference;
-#region CodeFirstServices
 
 
 namespace KNmRecirBD
@@ -26,7 +24,7 @@ namespace KNmRecirBD
         /// </summary>
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
-        #region InterfazFallback
+        #region Campos
 
         private KNmRecirBD.ServiceReference.IKNmRecirWCF com;
         /// <summary>
@@ -619,4 +617,3 @@ namespace KNmRecirBD
     }
 
 }
-#endregion
