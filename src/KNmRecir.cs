@@ -328,10 +328,9 @@ namespace KNmRecirBD
                 // Stored before the cast, so an input that is not an array is still kept for the
                 // reconnect login.
                 g_data_in = p_data_in;
-                object[] pData2 = (Object[])p_data_in;
-                object[] pData4;
-                int x = com.ProgramLogin(pData2, out pData4, out p_txtError);
-                p_data_out = pData4;
+                object[] pDataOUT2;
+                int x = com.ProgramLogin((Object[])p_data_in, out pDataOUT2, out p_txtError);
+                p_data_out = pDataOUT2;
                 return x;
             }
             catch (FaultException fe)
@@ -375,9 +374,9 @@ namespace KNmRecirBD
 
             try
             {
-                Object[] pData4;
-                int x = com.Generic(DataIN, out pData4);
-                pDataOUT = pData4;
+                Object[] pDataOUT2;
+                int x = com.Generic(DataIN, out pDataOUT2);
+                pDataOUT = pDataOUT2;
                 return x;
             }
             catch (FaultException fe)
@@ -454,11 +453,9 @@ namespace KNmRecirBD
         {
             try
             {
-                object[] pArrPrograma2 = (Object[])pArrPrograma;
                 Object[] pDataOUT2;
-                com.BuscarPathProgramaArreglo(pArrPrograma2, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
                 pDataOUT = pDataOUT2;
-                return;
             }
             catch (FaultException fe)
             {
@@ -485,9 +482,7 @@ namespace KNmRecirBD
         {
             try
             {
-                object[] pDataIN2 = (Object[])pDataIN;
-                int x = com.GenerarRMT(pDataIN2);
-                return x;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (FaultException fe)
             {
@@ -515,9 +510,7 @@ namespace KNmRecirBD
         {
             try
             {
-                object[] pDataIN2 = (Object[])pDataIN;
-                com.AsignaEmpresa(pDataIN2);
-                return;
+                com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (FaultException fe)
             {
@@ -546,9 +539,8 @@ namespace KNmRecirBD
         {
             try
             {
-                Object[] pDataIN2 = (Object[])pDataIN;
                 Object[] pDataOUT2;
-                int x = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+                int x = com.EjecutarSQL((Object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return x;
             }
